@@ -117,7 +117,7 @@ public class GameManager : MonoBehaviour
     //SUBMIT READY
     public void LocalPlayerReady()
     {
-        localPlayer.CallCmdPlayerReady();
+        localPlayer.CmdPlayerReady();
     }
 
     public void LocalUpdateReady(int num)
@@ -140,7 +140,7 @@ public class GameManager : MonoBehaviour
 
     public void LocalSubmitNamePost(string name)
     {
-        localPlayer.CallCmdInitialized(name);
+        localPlayer.CmdInitialized(name);
     }
 
     /// <summary>
@@ -204,12 +204,12 @@ public class GameManager : MonoBehaviour
             int random = Random.Range(0, pNotRoled.Count);
             PlayerController pc = pNotRoled[random];
             pNotRoled.RemoveAt(random);
-            pc.CallRpcSetRole(PlayerController.Role.spy);
+            pc.RpcSetRole(PlayerController.Role.spy);
         }
 
         foreach (PlayerController pc in pNotRoled)
         {
-            pc.CallRpcSetRole(PlayerController.Role.none);
+            pc.RpcSetRole(PlayerController.Role.none);
         }
         localPlayer.PostRoleSet();
     }
@@ -256,7 +256,7 @@ public class GameManager : MonoBehaviour
 
     public void LocalSubmitTeamSelection(int[] selections)
     {
-        localPlayer.CallCmdTeamSelect(selections);
+        localPlayer.CmdTeamSelect(selections);
     }
 
     public void LocalStartTeamVote(int[] selections)
@@ -267,7 +267,7 @@ public class GameManager : MonoBehaviour
 
     public void LocalSubmitTeamVote(bool vote)
     {
-        localPlayer.CallCmdTeamVote(vote);
+        localPlayer.CmdTeamVote(vote);
     }
 
     public void ServerCountTeamVote()
@@ -298,7 +298,7 @@ public class GameManager : MonoBehaviour
         {
             postReady = localPlayer.StartTeamSelect;
         }
-        localPlayer.CallRpcTeamVoteResults(passed, teamVotes);
+        localPlayer.RpcTeamVoteResults(passed, teamVotes);
     }
 
     public void TeamSelectFail()
@@ -312,7 +312,7 @@ public class GameManager : MonoBehaviour
         {
             postReady = localPlayer.StartTeamSelect;
         }
-        localPlayer.CallRpcMissionResults(false, 0);
+        localPlayer.RpcMissionResults(false, 0);
     }
 
     public void ServerNextLeader()
@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour
 
     public void LocalSubmitMissionVote(bool vote)
     {
-        localPlayer.CallCmdMissionVote(vote);
+        localPlayer.CmdMissionVote(vote);
     }
 
     public void ServerCountMissionVote()
@@ -384,7 +384,7 @@ public class GameManager : MonoBehaviour
         {
             postReady = localPlayer.StartMission;
         }
-        localPlayer.CallRpcMissionResults(passed, failAmount);
+        localPlayer.RpcMissionResults(passed, failAmount);
     }
 
     public void LocalMissionResults(bool passed, int failCount)
@@ -440,11 +440,28 @@ public class GameManager : MonoBehaviour
 
     public void ServerQuit()
     {
-        localPlayer.CallCmdQuitGame();
+        localPlayer.CmdQuitGame();
     }
 
     public void LocalDisconnect()
     {
         localPlayer.QuitGame();
+    }
+
+    /// <summary>
+    /// Joins names as "A", "A and B", or "A, B and C".
+    /// </summary>
+    public static string JoinNames(string[] names)
+    {
+        string joined = names.Length > 0 ? names[0] : string.Empty;
+        for (int i = 1; i < names.Length; i++)
+        {
+            if (i == names.Length - 1)
+                joined += " and ";
+            else
+                joined += ", ";
+            joined += names[i];
+        }
+        return joined;
     }
 }
