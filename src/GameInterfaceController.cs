@@ -466,6 +466,9 @@ public class GameInterfaceController : MonoBehaviour
         gameEnd.Setup(gameResult);
         MoveToScreen(gameEndCanvas, Transition.right);
         summaryInFront = true;
+        // The host's end controls come with CmdGameEnd, which also sets replay as the next step.
+        if (gm.localPlayer.isServer)
+            gm.localPlayer.CmdGameEnd();
     }
 
     public void ClientGameEnd()
