@@ -3,6 +3,7 @@
 // input (see README.md).
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -22,15 +23,25 @@ public static class Example
 
     static bool networkActive;
 
+    /// <summary>Frames run while the player types; each line runs when it comes.</summary>
     public static void Main()
     {
         Boot();
         Print();
-        string line;
-        while ((line = Console.ReadLine()) != null)
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        new Thread(() =>
         {
-            if (line.Trim().Length > 0 && !line.StartsWith("#"))
-                Run(line.Trim());
+            string typed;
+            while ((typed = Console.ReadLine()) != null)
+                lines.Add(typed.Trim());
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        while (!lines.IsCompleted)
+        {
+            if (!lines.TryTake(out string line))
+                Frame();
+            else if (line.Length > 0 && !line.StartsWith("#"))
+                Run(line);
         }
     }
 
