@@ -127,10 +127,7 @@ public class GameTests
     public void OnlyTheTeamVotesAndOneSabotageFailsTheTask()
     {
         Play.FirstRound(1);
-        Play.Lines("gui.PostRoundScreen");
-        Play.Nominate(1, 2);
-        Play.Vote(true, true, true, true, true);
-        Play.Ready("gui.TeamVoteResultsReady");
+        Play.Approve(1, 2);
         Assert.Equal("Waiting for all players on the task to finish", gui.waiting.text.text);
         Play.Lines("Player2.CmdMissionVote true", "Player4.CmdPlayerReady", "Player5.CmdPlayerReady");
         Assert.Equal("waitingCanvas", Play.Screen);
@@ -143,10 +140,7 @@ public class GameTests
     public void PoliceCannotSabotageAndThreeFailedTasksLetTheMafiaWin()
     {
         Play.FirstRound(0);
-        Play.Lines("gui.PostRoundScreen");
-        Play.Nominate(0, 3);
-        Play.Vote(true, true, true, true, true);
-        Play.Ready("gui.TeamVoteResultsReady");
+        Play.Approve(0, 3);
         Play.Lines("gui.SubmitMissionVote false");
         Assert.Equal("missionVoteCanvas", Play.Screen);
         Assert.True(gui.missionVote.cannotFailTask.activeSelf);

@@ -140,13 +140,19 @@ public static class Play
         }
     }
 
-    /// <summary>A team approved by all plays the task; the results show.</summary>
-    public static void Mission(int sabotages, params int[] team)
+    /// <summary>From the task's screen, the team is nominated and approved by all.</summary>
+    public static void Approve(params int[] team)
     {
         Lines("gui.PostRoundScreen");
         Nominate(team);
         Vote(true, true, true, true, true);
         Ready("gui.TeamVoteResultsReady");
+    }
+
+    /// <summary>A team approved by all plays the task; the results show.</summary>
+    public static void Mission(int sabotages, params int[] team)
+    {
+        Approve(team);
         Task(sabotages);
     }
 }
