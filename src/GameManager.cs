@@ -453,7 +453,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public static string JoinNames(string[] names)
     {
-        string joined = names.Length > 0 ? names[0] : string.Empty;
+        string joined = names[0];
         for (int i = 1; i < names.Length; i++)
         {
             if (i == names.Length - 1)
