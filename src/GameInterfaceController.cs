@@ -227,9 +227,7 @@ public class GameInterfaceController : MonoBehaviour
 
     public void SubmitName()
     {
-        // The check uses the untrimmed text, so a name made only of spaces passes here and then
-        // becomes empty after Trim.
-        if (nameField.text == string.Empty)
+        if (nameField.text.Trim() == string.Empty)
         {
             nameSubtext.text = "Please enter a name";
         }
