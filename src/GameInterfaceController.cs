@@ -233,7 +233,7 @@ public class GameInterfaceController : MonoBehaviour
         }
         else
         {
-            gm.LocalSumbitName(nameField.text.Trim());
+            gm.LocalSubmitName(nameField.text.Trim());
         }
     }
 

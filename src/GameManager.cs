@@ -126,7 +126,7 @@ public class GameManager : MonoBehaviour
     }
 
     //NAME INPUT
-    public void LocalSumbitName(string name)
+    public void LocalSubmitName(string name)
     {
         if (!NameTaken(name))
         {
