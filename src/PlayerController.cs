@@ -40,8 +40,7 @@ public class PlayerController : NetworkBehaviour {
     public void CmdInitialized(string name) {
         playerName = name;
         if (!initialized) {
-            int tempID = isLocalPlayer ? 0 : gm.GetNextID();
-            this.tempID = tempID;
+            tempID = isLocalPlayer ? 0 : gm.GetNextID();
             initialized = true;
             RpcSetGameSettings(gm.numPlayers, gm.numSpy, gm.missionCounts);
         }
@@ -74,7 +73,7 @@ public class PlayerController : NetworkBehaviour {
 
     [ClientRpc]
     public void RpcPlayerOrder() {
-        gm.postReady = new GameManager.Event(gm.ServerStartGame);
+        gm.postReady = gm.ServerStartGame;
         if (isServer) {
             gm.ServerShowStart();
         } else {
@@ -157,7 +156,7 @@ public class PlayerController : NetworkBehaviour {
     }
 
     public void PostRoleSet() {
-        gm.postReady = new GameManager.Event(StartFirstRound);
+        gm.postReady = StartFirstRound;
         RpcStartGame();
     }
 
@@ -193,7 +192,7 @@ public class PlayerController : NetworkBehaviour {
 
     [Command]
     public void CmdTeamSelect(int[] selections) {
-        gm.postReady = new GameManager.Event(gm.ServerCountTeamVote);
+        gm.postReady = gm.ServerCountTeamVote;
         gm.teamVotes = new bool[gm.numPlayers];
         RpcStartTeamVote(selections);
     }
@@ -218,7 +217,7 @@ public class PlayerController : NetworkBehaviour {
     }
 
     public void StartMissionVote() {
-        gm.postReady = new GameManager.Event(gm.ServerCountMissionVote);
+        gm.postReady = gm.ServerCountMissionVote;
         RpcStartMissionVote();
     }
 
@@ -240,7 +239,7 @@ public class PlayerController : NetworkBehaviour {
 
     [Command]
 	public void CmdGameEnd() {
-        gm.postReady = new GameManager.Event(gm.ServerReplay);
+        gm.postReady = gm.ServerReplay;
         Debug.Log("GameEndCalled");
         RpcGameEnd();
     }
