@@ -318,7 +318,7 @@ public class GameInterfaceController : MonoBehaviour
     public void RoundScreen()
     {
         roundScreen.SetText(gm.currentMission);
-        MoveToScreen(roundScreenCanvas, GameInterfaceController.Transition.right);
+        MoveToScreen(roundScreenCanvas, Transition.right);
     }
 
     /// <summary>
@@ -330,7 +330,7 @@ public class GameInterfaceController : MonoBehaviour
         if (gm.players[gm.currentLeader] == gm.localPlayer)
         {
             teamSelectCanvas.GetComponent<TeamSelectController>().SetUpToggles(gm.missionCounts[gm.currentMission]);
-            MoveToScreen(teamSelectCanvas, GameInterfaceController.Transition.right);
+            MoveToScreen(teamSelectCanvas, Transition.right);
             summaryInFront = true;
         }
         else
