@@ -11,7 +11,7 @@ public class JoinSearchGUI : MonoBehaviour
         for(int i = 0; i < digits.Count; i++)
         {
             // The key must hold at least digits.Count characters, or the index throws.
-            digits[i].text = key.ToCharArray()[i].ToString();
+            digits[i].text = key[i].ToString();
         }
     }
 }
